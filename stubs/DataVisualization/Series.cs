@@ -69,19 +69,11 @@ namespace System.Windows.Controls.DataVisualization.Charting
     {
     }
 
-    public abstract class DataPoint : Control
+    public class LineDataPoint : Control
     {
     }
 
-    public class LineDataPoint : DataPoint
-    {
-    }
-
-    public class AreaDataPoint : DataPoint
-    {
-    }
-
-    public class ColumnDataPoint : DataPoint
+    public class AreaDataPoint : Control
     {
     }
 }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Documents;
-using MelleTec.Database;
 using MelleTec.Classes;
 using Microsoft.Win32;
 using Pelvira.Charting;

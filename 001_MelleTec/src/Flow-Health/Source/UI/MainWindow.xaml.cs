@@ -11,7 +11,6 @@ using System.Windows.Controls.DataVisualization.Charting;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Microsoft.Win32;
-using WPFMessageBoxTest;
 
 namespace MelleTec.UI
 {

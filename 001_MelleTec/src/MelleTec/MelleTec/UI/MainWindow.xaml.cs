@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Data;
 using MelleTec.Classes;
-using MelleTec.DAL;
 using System.Windows.Controls.DataVisualization.Charting;
 
 namespace MelleTec.UI
