@@ -12,6 +12,7 @@ namespace FlowHealth.Tests
             Assert.Equal("1.23e-5", StringTool.ScientificFormat(0.0000123, 2));
             Assert.Equal("2.5e15", StringTool.ScientificFormat(2.5e15, 2));
             Assert.Equal("NaN", StringTool.ScientificFormat(double.NaN, 2));
+            Assert.Equal("Infinity", StringTool.ScientificFormat(1 / 0.0, 2));
         }
     }
 }

@@ -30,6 +30,17 @@ namespace FlowHealth.Tests
             Assert.Equal(1, Repeating(Enumerable.Repeat(10.0, 12).ToArray()).HainesClass(true));
             Assert.Equal(14, Repeating(marchOnly).HainesClass(true));
             Assert.Equal(7, Repeating(marchOnly).HainesClass(false));
+
+            // a partial last year is left out; a daily series is classed by its monthly totals
+            TimeSeries partialYear = new TimeSeries("partial year");
+            for (DateTime month = new DateTime(1990, 6, 1); month <= new DateTime(2002, 3, 1); month = month.AddMonths(1))
+                partialYear.Add(month, month < new DateTime(2001, 6, 1) ? 10 : 1000);
+            TimeSeries daily = new TimeSeries("daily");
+            for (DateTime day = new DateTime(Flows.FirstYear, 1, 1); day.Year <= Flows.LastYear; day = day.AddDays(1))
+                daily.Add(day, day.Month == 2 ? 1.55 : 1);
+            Assert.Equal(1, partialYear.HainesClass(true));
+            Assert.Equal(1, daily.HainesClass(true));
+            Assert.Equal(new DateTime(1995, 3, 4), daily.Extract(new DateTime(1990, 3, 5), new DateTime(1995, 7, 10)).MakeWholeYears().Keys.Last());
         }
 
         // SetTrimmedDataSets: the six driest months start in June, the six wettest in December
@@ -60,6 +71,17 @@ namespace FlowHealth.Tests
             TimeSeries regular = withMissingMonth.MakeRegular();
             Assert.Equal(reference.Keys, regular.Keys);
             Assert.True(regular.IsRegular());
+            Assert.Null(regular[gap]);
+            Assert.Equal(expected, regular.FillGaps()[gap]);
+            Assert.Equal(reference.Where(item => item.Key.Month == 8 && item.Key != gap).Average(item => item.Value), withEmptyValue.MonthlyAverageList()[7]);
+
+            // records on the 15th stand at the month ends; a weekly series gets every week
+            TimeSeries midMonth = new TimeSeries(reference.Name, reference.ToDictionary(item => item.Key.AddDays(14), item => item.Value));
+            Assert.Equal(midMonth.Values.Take(12), midMonth.MakeRegular().Values.Take(12));
+            TimeSeries weekly = new TimeSeries("weekly");
+            for (int week = 0; week < 6; week++)
+                if (week != 2) weekly.Add(new DateTime(1990, 1, 1).AddDays(7 * week), week);
+            Assert.Equal(new double?[] { 0, 1, null, 3, 4, 5 }, weekly.MakeRegular().Values);
 
             TimeSeries waterYears = reference.Extract(new DateTime(1991, 6, 1), new DateTime(1993, 5, 1));
             Assert.Equal(24, waterYears.Count);
@@ -80,6 +102,12 @@ namespace FlowHealth.Tests
 
             Assert.Equal(new double?[] { 31 * 86400, 2 * 29 * 86400 }, volume.Values);
             Assert.Equal(rate.Values, volume.ConvertMonthlyTotToAvg().Values);
+
+            // a daily series in two months gives both months
+            TimeSeries daily = new TimeSeries("daily");
+            for (DateTime day = new DateTime(2000, 1, 1); day.Month <= 2; day = day.AddDays(1)) daily.Add(day, day.Month);
+            Assert.Equal(new double?[] { 31, 2 * 29 }, daily.ConvertDailyTotToMonthlyTot().Values);
+            Assert.Equal(new double?[] { 1, 2 }, daily.ConvertDailyAvgToMonthlyAvg().Values);
         }
     }
 }

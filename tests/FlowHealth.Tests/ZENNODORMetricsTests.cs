@@ -27,6 +27,18 @@ namespace FlowHealth.Tests
                     Assert.InRange(score.Value, 0, 1);
             Assert.True(altered.ZENNODOR.Average() < unaltered.ZENNODOR.Average());
             Assert.True(altered.LFV.Average() < unaltered.LFV.Average());
+
+            // a user start in March with a four-month dry season: the high-flow season is July to February
+            TimeSeries fromMarch = reference.Extract(new DateTime(Flows.FirstYear, 3, 1), new DateTime(Flows.LastYear, 2, 1));
+            TimeSeries dryMonthsLowered = new TimeSeries("test", fromMarch.ToDictionary(item => item.Key, item => item.Key.Month >= 3 && item.Key.Month <= 6 ? 0 : item.Value));
+            Assert.Equal(ScoresFromMarch(fromMarch, fromMarch).HFV.Values, ScoresFromMarch(fromMarch, dryMonthsLowered).HFV.Values);
+            Assert.True(ScoresFromMarch(fromMarch, dryMonthsLowered).LFV.Average() < ScoresFromMarch(fromMarch, fromMarch).LFV.Average());
+        }
+
+        static ZENNODORMetrics ScoresFromMarch(TimeSeries reference, TimeSeries test)
+        {
+            return ZENNODORMetrics.CalculateZENNODORScores(reference, test, 3, 4,
+                Flows.UpperRange, Flows.LowerRange, Flows.PHFrange, Flows.PVLrange, Flows.FFIrange, Flows.FFIYrs, Flows.FFIZeroYrs);
         }
 
         // MainWindow.CalculateMinMonthlyFlow with the target scores at their default of 1
@@ -90,6 +102,14 @@ namespace FlowHealth.Tests
             Assert.All(design, item => Assert.True(item.Value <= reference[item.Key]));
             Assert.True(design.Sum() < 0.9 * reference.Sum());
             Assert.True(Flows.Scores(reference, design, startMonth).ZENNODOR.Average() < Flows.Scores(reference, referenceAsTest, startMonth).ZENNODOR.Average());
+
+            // at 0.8 the design flow is refined pass after pass: its monthly 25th percentiles settle at the design flows
+            List<double> designFlows = reference.MonthlyAverageList().Select(mean => mean.Value * 0.8).ToList();
+            TimeSeries refined = ZENNODORMetrics.CreateDesignFlowTS(reference, designFlows, startMonth, Flows.DrySeasonLength,
+                Flows.UpperRange, Flows.LowerRange, Flows.PHFrange, Flows.PVLrange, Flows.FFIrange, Flows.FFIYrs, Flows.FFIZeroYrs);
+            List<double?> quartiles = refined.PercentilesMonthly(25);
+            for (int month = 0; month < 12; month++)
+                Assert.InRange(quartiles[month].Value / designFlows[month], 0.9, 1.1);
         }
     }
 }

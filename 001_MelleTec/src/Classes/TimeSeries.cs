@@ -393,7 +393,7 @@ namespace MelleTec.Classes
             for (int i = 0; i <= (Count - 1); i++)
             {
                 monthNum = GetKey(i).Month - 1;
-                monthlyValues[monthNum].Add((double)ElementAt(i));
+                monthlyValues[monthNum].Add(ElementAt(i));
             }
             return monthlyValues;
         }
@@ -648,6 +648,7 @@ namespace MelleTec.Classes
                 }
 
             }
+            Monthly.Add(key, monthTotal);
 
             return Monthly;
         }
@@ -677,6 +678,7 @@ namespace MelleTec.Classes
                 }
 
             }
+            Monthly.Add(Key, monthAvg / numVals);
             return Monthly;
         }
 
@@ -829,6 +831,8 @@ namespace MelleTec.Classes
                 daysGap = 1;
             if (time == "Months")
                 monthGap = 1;
+            if (time == "other")
+                daysGap = (int)PercentileFromList(this.Keys.Zip(this.Keys.Skip(1), (earlier, later) => (double)(later - earlier).Days).ToList(), 50);
 
             if (monthGap == 1)
                 if (rawDt.Day != 1)
@@ -844,7 +848,7 @@ namespace MelleTec.Classes
                     nextDt = new DateTime(nextDt.Year, nextDt.Month, 1);
                     nextDt = nextDt.AddDays(-1);
                 }
-                nextDt = previousDt.AddDays(daysGap);
+                nextDt = nextDt.AddDays(daysGap);
 
                 if (this.ContainsKey(previousDt))
                     if (this[previousDt].HasValue)
@@ -854,7 +858,7 @@ namespace MelleTec.Classes
                 else
                 {
                     for (int i = 1; i < (this.Count - 2); i++)
-                        if ((this.GetKey(i) >= thisDt) && (this.GetKey(i + 1) <= nextDt))
+                        if ((this.GetKey(i) > thisDt) && (this.GetKey(i + 1) <= nextDt))
                             prevVal = this.ElementAt(i);
                 }
 
@@ -872,7 +876,7 @@ namespace MelleTec.Classes
 
                 previousDt = previousDt.AddDays(daysGap);
 
-                prevVal = 0;
+                prevVal = null;
                 numLoops++;
 
             }
@@ -1059,9 +1063,9 @@ namespace MelleTec.Classes
             }
 
             if (MonthlyTS.TimeStepCheck() != "Months")
-                MonthlyTS.ConvertDailyTotToMonthlyTot();
+                MonthlyTS = MonthlyTS.ConvertDailyTotToMonthlyTot();
 
-            MonthlyTS.MakeWholeYears();
+            MonthlyTS = MonthlyTS.MakeWholeYears();
 
             List<List<double?>> monthlyGroups = new List<List<double?>>(MonthlyTS.GetMonthlyLists());
             List<double> monthlyAvgs = new List<double>();
@@ -1080,7 +1084,7 @@ namespace MelleTec.Classes
                 {
                     monthPortions.Add((double)(monthlyAvgs[i] / sumAnnFlow * 100));
                 }
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < 5; i++)
                 {
                     monthPortions.Add((double)(monthlyAvgs[i] / sumAnnFlow * 100));
                 }
@@ -1284,15 +1288,15 @@ namespace MelleTec.Classes
 
             if (this.TimeStepCheck() == "Months")
             {
-                lastDate.AddMonths(-1);
+                lastDate = lastDate.AddMonths(-1);
             }
             if (this.TimeStepCheck() == "Days")
             {
-                lastDate.AddDays(-1);
+                lastDate = lastDate.AddDays(-1);
             }
 
             if (lastDate > lastRecord)
-                lastDate.AddYears(-1);
+                lastDate = lastDate.AddYears(-1);
             TimeSeries wholeYears = this.Extract(firstRecord, lastDate);
             return wholeYears;
         }

@@ -132,7 +132,7 @@ namespace MelleTec.Classes
             if (reference != null)
             {
                 int lastWinterMonth = startMonth - (12 - drySeasonLength);
-                if (lastWinterMonth <= 0) lastWinterMonth = startMonth + (12 - drySeasonLength);
+                if (lastWinterMonth <= 0) lastWinterMonth = lastWinterMonth + 12;
                 TimeSeries refHFV = reference.SeasonTotalsTS((lastWinterMonth), (12 - drySeasonLength));
                 TimeSeries testHFV = test.SeasonTotalsTS((lastWinterMonth), (12 - drySeasonLength));
                 TimeSeries HFV = HighFlowSeasonVolumeScoreTS(refHFV, testHFV, upperRange, lowerRange);
@@ -1200,7 +1200,7 @@ namespace MelleTec.Classes
                 for (int i = 0; i < 12; i++)
                 {
                     ref25MaxPctDist.Add((double)newDesignFlow25Pct[i]);
-                    ref25PctDist[i] = ((ref25MaxPctDist[i] - MonthlyMinValues[i]) / ref25MaxPctDist[i]) * (1 + Math.Abs(max_ZENNODOR_diff));
+                    ref25PctDist[i] = ((ref25MaxPctDist[12 * ntimes + i] - MonthlyMinValues[i]) / ref25MaxPctDist[12 * ntimes + i]) * (1 + Math.Abs(max_ZENNODOR_diff));
                 }
 
                 newDesignFlowTestLists.Add(designTS.Clone());

@@ -12,6 +12,8 @@ namespace MelleTec.Classes
         {
             if (double.IsNaN(value))
                 return double.NaN.ToString();
+            else if (double.IsInfinity(value))
+                return value.ToString();
             //If the number is small enough display as a normal double
             else if (Math.Abs(value) > 1 / Math.Pow(10, digits) && Math.Abs(value) < (Math.Pow(10,14)))
                 return Convert.ToString(Math.Round(value, digits));

@@ -111,7 +111,7 @@ namespace MelleTec.UI
             comboBoxFFI.Items.Add(5);
             comboBoxFFI.Items.Add(6);
             comboBoxFFI.Items.Add(7);
-            double x =  (100 / (100-this.Project.FFIrange));
+            double x =  (100 / (100.0 - this.Project.FFIrange));
             comboBoxFFI.SelectedIndex = comboBoxFFI.Items.IndexOf(Convert.ToInt32(x));
 
 
