@@ -114,8 +114,6 @@ namespace Pelvira.Charting
             {
                 IAxis x = axes.Where(a => a.Orientation == AxisOrientation.X).FirstOrDefault();
                 IAxis y = axes.Where(a => a.Orientation == AxisOrientation.Y).FirstOrDefault();
-                IComparable xVal = GetHitValue(currentPoint.X, x);
-                IComparable yVal = GetHitValue(chartArea.ActualHeight - currentPoint.Y, y);
 
                 if (e.RightButton == MouseButtonState.Pressed)
                 {
@@ -283,12 +281,12 @@ namespace Pelvira.Charting
             Chart control = this;
             double controlActualHeight = control.RenderSize.Height;
             double controlActualWidth = control.RenderSize.Width;
-            double controlWidthScaled = controlActualHeight * scale;
-            double controlHeightScaled = controlActualWidth * scale;
+            double controlWidthScaled = controlActualWidth * scale;
+            double controlHeightScaled = controlActualHeight * scale;
 
             RenderTargetBitmap bitmap = new RenderTargetBitmap(
-             (int)controlHeightScaled,
              (int)controlWidthScaled,
+             (int)controlHeightScaled,
               96,    //this value comes from the systemparameters usually
               96,    //this value comes from the systemparameters usually
               PixelFormats.Pbgra32);
@@ -305,11 +303,11 @@ namespace Pelvira.Charting
 
 
 
-            JpegBitmapEncoder pngEncoder = new JpegBitmapEncoder();
-            pngEncoder.Frames.Add(BitmapFrame.Create(bitmap));
+            JpegBitmapEncoder jpegEncoder = new JpegBitmapEncoder();
+            jpegEncoder.Frames.Add(BitmapFrame.Create(bitmap));
             using (var fs = new FileStream(filepath, FileMode.Create))
             {
-                pngEncoder.Save(fs);
+                jpegEncoder.Save(fs);
             }
         }
 
