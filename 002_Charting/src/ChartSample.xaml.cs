@@ -58,15 +58,15 @@ namespace Pelvira.Charting
 			timingText.AppendLine("Total: " + (timer.ElapsedMilliseconds / 1000.0).ToString() + "s - " + 
 				Math.Round(timer.ElapsedMilliseconds/(double)itemCount, 3) + "ms/point");
 			
-			textBox1.Text = timingText.ToString();
+			textBoxTiming.Text = timingText.ToString();
 		}
 		
-		private void button1_Click(object sender, RoutedEventArgs e)
+		private void buttonRandomSeries_Click(object sender, RoutedEventArgs e)
 		{
 			DisplayRandomSeries();
 		}
 		
-		private void button2_Click(object sender, RoutedEventArgs e)
+		private void buttonLoadFile_Click(object sender, RoutedEventArgs e)
 		{
 			StringBuilder timingText = new StringBuilder();
 			timingText.AppendLine("Run started: " + DateTime.Now.ToLongTimeString());
@@ -99,7 +99,7 @@ namespace Pelvira.Charting
 			if(itemCount > 0)
 				timingText.Append(" - " + Math.Round(timer.ElapsedMilliseconds/(double)itemCount, 3) + "ms/point");
 			
-			textBox1.Text = timingText.ToString();
+			textBoxTiming.Text = timingText.ToString();
 			
 			// Update calculation of data density
 			if(chart1.ActualWidth > 0)
@@ -213,7 +213,7 @@ namespace Pelvira.Charting
 				labelDensity.Content = Math.Round(values / chart1.ActualWidth, 2);
 		}
 
-		private void button3_Click(object sender, RoutedEventArgs e)
+		private void buttonClear_Click(object sender, RoutedEventArgs e)
 		{
 			chart1.Series.Clear();
 		}
