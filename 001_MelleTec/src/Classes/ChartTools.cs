@@ -41,7 +41,7 @@ namespace MelleTec.Classes
                             DependentValueBinding = new Binding("Value"),
                             ItemsSource = new TimeSeries(newSeries),
                             TransitionDuration = TimeSpan.Zero,
-                            DataPointStyle = (Style)style
+                            DataPointStyle = style
                         };
                         chart.Series.Add(externalLineSeries);
 
@@ -66,7 +66,7 @@ namespace MelleTec.Classes
                     DependentValueBinding = new Binding("Value"),
                     ItemsSource = new TimeSeries(newSeries),
                     TransitionDuration = TimeSpan.Zero,
-                    DataPointStyle = (Style)style
+                    DataPointStyle = style
                 };
                 chart.Series.Add(externalLineSeries);
 
@@ -151,7 +151,7 @@ namespace MelleTec.Classes
         public static double Slope(Point p1, Point p2)
         {
             if (p2.X == p1.X)
-                return (double)Double.NaN;
+                return Double.NaN;
             return (p2.Y - p1.Y) / (p2.X - p1.X);
         }
         /** Returns the intersection of the line through p1 and p2 with the y-axis */
@@ -159,7 +159,7 @@ namespace MelleTec.Classes
         {
             double slope = Slope(p1, p2);
             if (Double.IsNaN(slope))
-                return (double)Double.NaN;
+                return Double.NaN;
             return p1.Y - slope * p1.X;
         }
         /** Return the equation of the line going though the two given points in text form*/
@@ -176,7 +176,7 @@ namespace MelleTec.Classes
         { 
             double T = Area(p, p1, p2);
             double b = Length(p1, p2);
-            return (double)2 * T / b;
+            return 2 * T / b;
         }
 
         /** Returns the determinant of the three points */

@@ -1323,14 +1323,14 @@ namespace MelleTec.Classes
             {
                 if (position <= 1)
                 {
-                    leftNumber = (double)data[0].Value;
-                    rightNumber = (double)data[0].Value;
+                    leftNumber = data[0].Value;
+                    rightNumber = data[0].Value;
                 }
                 else if (position > 1 && position < data.Count)
 
                 {
                     leftNumber = (double)data[(int)Math.Floor(position) - 1].Value;
-                    rightNumber = (double)data[(int)Math.Floor(position)].Value;
+                    rightNumber = data[(int)Math.Floor(position)].Value;
                 }
                 else
                 {

@@ -194,16 +194,16 @@ namespace MelleTec.Classes
                 AnnualResults current = new AnnualResults()
                 {
                     Year = yearsList[i],
-                    HFV = Math.Round((double)HFV.ElementAt(i).Value, precision),
-                    HMF = Math.Round((double)HMF.ElementAt(i).Value, precision),
-                    LFV = Math.Round((double)LFV.ElementAt(i).Value, precision),
-                    LMF = Math.Round((double)LMF.ElementAt(i).Value, precision),
-                    PHF = Math.Round((double)PHF.ElementAt(i).Value, precision),
-                    PLF = Math.Round((double)PLF.ElementAt(i).Value, precision),
-                    PVL = Math.Round((double)PVL.ElementAt(i).Value, precision),
-                    SFS = Math.Round((double)SFS.ElementAt(i).Value, precision),
-                    FFI = Math.Round((double)FFI.ElementAt(i).Value, precision),
-                    ZENNODOR = Math.Round((double)ZENNODOR.ElementAt(i).Value, precision)
+                    HFV = Math.Round(HFV.ElementAt(i).Value, precision),
+                    HMF = Math.Round(HMF.ElementAt(i).Value, precision),
+                    LFV = Math.Round(LFV.ElementAt(i).Value, precision),
+                    LMF = Math.Round(LMF.ElementAt(i).Value, precision),
+                    PHF = Math.Round(PHF.ElementAt(i).Value, precision),
+                    PLF = Math.Round(PLF.ElementAt(i).Value, precision),
+                    PVL = Math.Round(PVL.ElementAt(i).Value, precision),
+                    SFS = Math.Round(SFS.ElementAt(i).Value, precision),
+                    FFI = Math.Round(FFI.ElementAt(i).Value, precision),
+                    ZENNODOR = Math.Round(ZENNODOR.ElementAt(i).Value, precision)
                 };
                 list.Add(current);
             }
@@ -584,12 +584,12 @@ namespace MelleTec.Classes
                 double? sum1 = HFSV[day];
                 double? sum2 = HFMV[day];
                 double? sum1_sum2 = sum1 + sum2;
-                sum1_sum2 += (double?)LFMV[day];
-                sum1_sum2 += (double?)((double?)PHF[day] * (double?)LFSV[day]);
-                sum1_sum2 += (double?)PLF[day];
-                sum1_sum2 += (double?)PVL[day];
-                sum1_sum2 += (double?)SFS[day];
-                sum1_sum2 += (double?)FFI[day];
+                sum1_sum2 += LFMV[day];
+                sum1_sum2 += PHF[day] * LFSV[day];
+                sum1_sum2 += PLF[day];
+                sum1_sum2 += PVL[day];
+                sum1_sum2 += SFS[day];
+                sum1_sum2 += FFI[day];
                 sum1_sum2 /= 8;
                 avgScore = (double)sum1_sum2;
                 ZENNODOR.Add(day, avgScore);
@@ -1108,16 +1108,16 @@ namespace MelleTec.Classes
 
             List<double> allMetricScores = new List<double>();
             //THESE SCORES MUST GO IN ORDER TO MATCH THE METRIC ARRAY VALUES
-            allMetricScores.Add((double)results.HFV.ElementAt(2).Value);
-            allMetricScores.Add((double)results.LFV.ElementAt(2).Value);
-            allMetricScores.Add((double)results.HMF.ElementAt(2).Value);
-            allMetricScores.Add((double)results.LMF.ElementAt(2).Value);
-            allMetricScores.Add((double)results.PHF.ElementAt(2).Value);
-            allMetricScores.Add((double)results.PLF.ElementAt(2).Value);
-            allMetricScores.Add((double)results.PVL.ElementAt(2).Value);
-            allMetricScores.Add((double)results.SFS.ElementAt(2).Value);
-            allMetricScores.Add((double)results.FFI.ElementAt(2).Value);
-            allMetricScores.Add((double)results.ZENNODOR.ElementAt(2).Value);
+            allMetricScores.Add(results.HFV.ElementAt(2).Value);
+            allMetricScores.Add(results.LFV.ElementAt(2).Value);
+            allMetricScores.Add(results.HMF.ElementAt(2).Value);
+            allMetricScores.Add(results.LMF.ElementAt(2).Value);
+            allMetricScores.Add(results.PHF.ElementAt(2).Value);
+            allMetricScores.Add(results.PLF.ElementAt(2).Value);
+            allMetricScores.Add(results.PVL.ElementAt(2).Value);
+            allMetricScores.Add(results.SFS.ElementAt(2).Value);
+            allMetricScores.Add(results.FFI.ElementAt(2).Value);
+            allMetricScores.Add(results.ZENNODOR.ElementAt(2).Value);
 
             //get these to determine what the linear rescale methods
             //will take in as its total scale factor
@@ -1161,7 +1161,7 @@ namespace MelleTec.Classes
                 //apply the scale factors to every value of the design flow time series
                 for (int i = 0; i < designTS.Count; i++)
                 {
-                    double val = (double)designTS.ElementAt(i).Value;
+                    double val = designTS.ElementAt(i).Value;
                     //GET THIS MONTH NUMBER AND THE MAX FLOW THAT YEAR
                     int monthNumber = designTS.GetKey(i).Month;
                     double maxThisWYear = (double)refTS.MaxvalueThisYear(designTS.GetKey(i), startMonth).Value;

@@ -29,101 +29,101 @@ namespace MelleTec.UI
             if (_MonthlyAvgRef == null)
             {
                 _MonthlyAvgRef = new ObservableCollection<KeyValuePair<string, double>>();
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round((double)l0[0].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round((double)l0[1].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round((double)l0[2].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round((double)l0[3].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round((double)l0[4].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round((double)l0[5].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round((double)l0[6].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round((double)l0[7].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round((double)l0[8].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round((double)l0[9].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round((double)l0[10].Value, 2)));
-                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round((double)l0[11].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round(l0[0].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round(l0[1].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round(l0[2].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round(l0[3].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round(l0[4].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round(l0[5].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round(l0[6].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round(l0[7].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round(l0[8].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round(l0[9].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round(l0[10].Value, 2)));
+                _MonthlyAvgRef.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round(l0[11].Value, 2)));
                 _MonthlyAvgResults.Add(_MonthlyAvgRef);
             }
             else
             {
-                _MonthlyAvgRef[0] =  new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),      Math.Round((double)l0[0].Value, 2));
-                _MonthlyAvgRef[1] =  new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),     Math.Round((double)l0[1].Value, 2));
-                _MonthlyAvgRef[2] =  new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),        Math.Round((double)l0[2].Value, 2));
-                _MonthlyAvgRef[3] =  new KeyValuePair<string, double>(GetTranslation("lngShortApril"),        Math.Round((double)l0[3].Value, 2));
-                _MonthlyAvgRef[4] =  new KeyValuePair<string, double>(GetTranslation("lngShortMay"),          Math.Round((double)l0[4].Value, 2));
-                _MonthlyAvgRef[5] =  new KeyValuePair<string, double>(GetTranslation("lngShortJune"),         Math.Round((double)l0[5].Value, 2));
-                _MonthlyAvgRef[6] =  new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),         Math.Round((double)l0[6].Value, 2));
-                _MonthlyAvgRef[7] =  new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),       Math.Round((double)l0[7].Value, 2));
-                _MonthlyAvgRef[8] =  new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),    Math.Round((double)l0[8].Value, 2));
-                _MonthlyAvgRef[9] =  new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),      Math.Round((double)l0[9].Value, 2));
-                _MonthlyAvgRef[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),     Math.Round((double)l0[10].Value, 2));
-                _MonthlyAvgRef[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),      Math.Round((double)l0[11].Value, 2));
+                _MonthlyAvgRef[0] =  new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),      Math.Round(l0[0].Value, 2));
+                _MonthlyAvgRef[1] =  new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),     Math.Round(l0[1].Value, 2));
+                _MonthlyAvgRef[2] =  new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),        Math.Round(l0[2].Value, 2));
+                _MonthlyAvgRef[3] =  new KeyValuePair<string, double>(GetTranslation("lngShortApril"),        Math.Round(l0[3].Value, 2));
+                _MonthlyAvgRef[4] =  new KeyValuePair<string, double>(GetTranslation("lngShortMay"),          Math.Round(l0[4].Value, 2));
+                _MonthlyAvgRef[5] =  new KeyValuePair<string, double>(GetTranslation("lngShortJune"),         Math.Round(l0[5].Value, 2));
+                _MonthlyAvgRef[6] =  new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),         Math.Round(l0[6].Value, 2));
+                _MonthlyAvgRef[7] =  new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),       Math.Round(l0[7].Value, 2));
+                _MonthlyAvgRef[8] =  new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),    Math.Round(l0[8].Value, 2));
+                _MonthlyAvgRef[9] =  new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),      Math.Round(l0[9].Value, 2));
+                _MonthlyAvgRef[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),     Math.Round(l0[10].Value, 2));
+                _MonthlyAvgRef[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),      Math.Round(l0[11].Value, 2));
             }
 
             if (_MonthlyAvgTest == null)
             {
                 _MonthlyAvgTest = new ObservableCollection<KeyValuePair<string, double>>();
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round((double)l1[0].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round((double)l1[1].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round((double)l1[2].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round((double)l1[3].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round((double)l1[4].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round((double)l1[5].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round((double)l1[6].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round((double)l1[7].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round((double)l1[8].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round((double)l1[9].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round((double)l1[10].Value, 2)));
-                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round((double)l1[11].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round(l1[0].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round(l1[1].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round(l1[2].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round(l1[3].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round(l1[4].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round(l1[5].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round(l1[6].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round(l1[7].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round(l1[8].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round(l1[9].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round(l1[10].Value, 2)));
+                _MonthlyAvgTest.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round(l1[11].Value, 2)));
                 _MonthlyAvgResults.Add(_MonthlyAvgTest);
             }
             else
             {
-                _MonthlyAvgTest[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round((double)l1[0].Value, 2));
-                _MonthlyAvgTest[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round((double)l1[1].Value, 2));
-                _MonthlyAvgTest[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round((double)l1[2].Value, 2));
-                _MonthlyAvgTest[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round((double)l1[3].Value, 2));
-                _MonthlyAvgTest[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round((double)l1[4].Value, 2));
-                _MonthlyAvgTest[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round((double)l1[5].Value, 2));
-                _MonthlyAvgTest[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round((double)l1[6].Value, 2));
-                _MonthlyAvgTest[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round((double)l1[7].Value, 2));
-                _MonthlyAvgTest[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round((double)l1[8].Value, 2));
-                _MonthlyAvgTest[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round((double)l1[9].Value, 2));
-                _MonthlyAvgTest[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),     Math.Round((double)l1[10].Value, 2));
-                _MonthlyAvgTest[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),      Math.Round((double)l1[11].Value, 2));
+                _MonthlyAvgTest[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round(l1[0].Value, 2));
+                _MonthlyAvgTest[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round(l1[1].Value, 2));
+                _MonthlyAvgTest[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round(l1[2].Value, 2));
+                _MonthlyAvgTest[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round(l1[3].Value, 2));
+                _MonthlyAvgTest[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round(l1[4].Value, 2));
+                _MonthlyAvgTest[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round(l1[5].Value, 2));
+                _MonthlyAvgTest[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round(l1[6].Value, 2));
+                _MonthlyAvgTest[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round(l1[7].Value, 2));
+                _MonthlyAvgTest[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round(l1[8].Value, 2));
+                _MonthlyAvgTest[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round(l1[9].Value, 2));
+                _MonthlyAvgTest[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),     Math.Round(l1[10].Value, 2));
+                _MonthlyAvgTest[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),      Math.Round(l1[11].Value, 2));
             }
             if (SFTS.Count() > 0)
             {
                 if (_MonthlyAvgSF == null)
                 {
                     _MonthlyAvgSF = new ObservableCollection<KeyValuePair<string, double>>();
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round((double)l2[0].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round((double)l2[1].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round((double)l2[2].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round((double)l2[3].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round((double)l2[4].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round((double)l2[5].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round((double)l2[6].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round((double)l2[7].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round((double)l2[8].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round((double)l2[9].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round((double)l2[10].Value, 2)));
-                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round((double)l2[11].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),       Math.Round(l2[0].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),      Math.Round(l2[1].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),         Math.Round(l2[2].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"),         Math.Round(l2[3].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMay"),           Math.Round(l2[4].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"),          Math.Round(l2[5].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),          Math.Round(l2[6].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),        Math.Round(l2[7].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),     Math.Round(l2[8].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),       Math.Round(l2[9].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),      Math.Round(l2[10].Value, 2)));
+                    _MonthlyAvgSF.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),       Math.Round(l2[11].Value, 2)));
                     _MonthlyAvgResults.Add(_MonthlyAvgSF);
                 }
                 else
                 {
-                    _MonthlyAvgSF[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),      Math.Round((double)l2[0].Value, 2));
-                    _MonthlyAvgSF[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),     Math.Round((double)l2[1].Value, 2));
-                    _MonthlyAvgSF[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),        Math.Round((double)l2[2].Value, 2));
-                    _MonthlyAvgSF[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"),        Math.Round((double)l2[3].Value, 2));
-                    _MonthlyAvgSF[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"),          Math.Round((double)l2[4].Value, 2));
-                    _MonthlyAvgSF[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"),         Math.Round((double)l2[5].Value, 2));
-                    _MonthlyAvgSF[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),         Math.Round((double)l2[6].Value, 2));
-                    _MonthlyAvgSF[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),       Math.Round((double)l2[7].Value, 2));
-                    _MonthlyAvgSF[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),    Math.Round((double)l2[8].Value, 2));
-                    _MonthlyAvgSF[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),      Math.Round((double)l2[9].Value, 2));
-                    _MonthlyAvgSF[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),    Math.Round((double)l2[10].Value, 2));
-                    _MonthlyAvgSF[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),    Math.Round((double)l2[11].Value, 2));
+                    _MonthlyAvgSF[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"),      Math.Round(l2[0].Value, 2));
+                    _MonthlyAvgSF[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"),     Math.Round(l2[1].Value, 2));
+                    _MonthlyAvgSF[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"),        Math.Round(l2[2].Value, 2));
+                    _MonthlyAvgSF[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"),        Math.Round(l2[3].Value, 2));
+                    _MonthlyAvgSF[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"),          Math.Round(l2[4].Value, 2));
+                    _MonthlyAvgSF[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"),         Math.Round(l2[5].Value, 2));
+                    _MonthlyAvgSF[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"),         Math.Round(l2[6].Value, 2));
+                    _MonthlyAvgSF[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"),       Math.Round(l2[7].Value, 2));
+                    _MonthlyAvgSF[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"),    Math.Round(l2[8].Value, 2));
+                    _MonthlyAvgSF[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"),      Math.Round(l2[9].Value, 2));
+                    _MonthlyAvgSF[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"),    Math.Round(l2[10].Value, 2));
+                    _MonthlyAvgSF[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"),    Math.Round(l2[11].Value, 2));
                 }
             }
             YAxisCDMonthlyAvg.Maximum = 1.1 * Math.Max((double)l1.Max(), (double)l0.Max());

@@ -204,7 +204,7 @@ namespace MelleTec.UI
                 if (kvp.Value == null) Project.Reference.GapsTS.Add(kvp.Key, 1);
                 else Project.Reference.GapsTS.Add(kvp.Key, 0);
             }
-            Project.Reference.GapNum = (double)Project.Reference.GapsTS.Sum().Value;
+            Project.Reference.GapNum = Project.Reference.GapsTS.Sum().Value;
             Project.Reference.GapPercent = Project.Reference.GapNum / (double)Project.Reference.GapsTS.Count() * 100;
 
             foreach (var kvp in ExtractTS)
@@ -212,7 +212,7 @@ namespace MelleTec.UI
                 if (kvp.Value == null) Project.Test.GapsTS.Add(kvp.Key, 1);
                 else Project.Test.GapsTS.Add(kvp.Key, 0);
             }
-            Project.Test.GapNum = (double)Project.Test.GapsTS.Sum().Value;
+            Project.Test.GapNum = Project.Test.GapsTS.Sum().Value;
             Project.Test.GapPercent = Project.Test.GapNum / (double)Project.Test.GapsTS.Count() * 100;
             DisplayGapWarning();
         }

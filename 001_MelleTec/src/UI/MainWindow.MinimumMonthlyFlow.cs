@@ -219,7 +219,7 @@ namespace MelleTec.UI
 		private void UpdateMinFlowChartYAxis(List<double> minMonthlyFlow, double FFIFloodExtra)
 		{
 			TimeSeries locTSTot = new TimeSeries(Project.Reference.CleanedTS.MaxMonthlyflows(Project.StartMonth));
-			double maxvalue = (double)locTSTot.Percentile(50).Value;
+			double maxvalue = locTSTot.Percentile(50).Value;
 			if (!Project.ReportFlowAsTotal && Project.UnitsTot)
 			{//convert m3 to m3s
 				maxvalue = maxvalue / (86400 * 30);
@@ -437,16 +437,16 @@ namespace MelleTec.UI
 			//Get default values
 			for (int i = 0; i < monthlyLists.Count; i++)
 			{
-				_defaultMonthlyMax[i] = (double)monthlyLists[i].Max().Value;
-				_meanMonthly[i] = (double)monthlyLists[i].Average().Value;
+				_defaultMonthlyMax[i] = monthlyLists[i].Max().Value;
+				_meanMonthly[i] = monthlyLists[i].Average().Value;
 				Project.DesignMonthValues[i] = _meanMonthly[i];
 				_defaultMonthlyMin[i] = 0;
 				Project.DFPropMin = 0;
-				if ((double)monthlyLists[i].Min().Value < 0)
-					_defaultMonthlyMin[i] = (double)monthlyLists[i].Min().Value;
+				if (monthlyLists[i].Min().Value < 0)
+					_defaultMonthlyMin[i] = monthlyLists[i].Min().Value;
 				if (Project.LevelData)
 				{
-					_defaultMonthlyMin[i] = 0.9 * (double)monthlyLists[i].Min().Value;
+					_defaultMonthlyMin[i] = 0.9 * monthlyLists[i].Min().Value;
 					Project.DFPropMin = 0.9;
 				}
 			}

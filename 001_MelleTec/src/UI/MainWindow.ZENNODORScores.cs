@@ -158,7 +158,7 @@ namespace MelleTec.UI
             AddRangeObservableCollection<KeyValuePair<DateTime, double>> ts1 = new AddRangeObservableCollection<KeyValuePair<DateTime, double>>();
             foreach (KeyValuePair<DateTime, Nullable<double>> item in ts)
             {
-                ts1.Add(new KeyValuePair<DateTime, double>((DateTime)item.Key, (double)item.Value));
+                ts1.Add(new KeyValuePair<DateTime, double>(item.Key, (double)item.Value));
             }
 
             series.ItemsSource = ts1;

@@ -158,7 +158,7 @@ namespace MelleTec.UI
             this.sliderPVL.Value = Project.SetPVL;
             this.sliderFFI.Value = Project.SetFFI;
             this.sliderMaster.Value = 1.0;
-            this.sliderReturnPeriod.Value = (double)Project.DesignReturnPeriod;
+            this.sliderReturnPeriod.Value = Project.DesignReturnPeriod;
 
             this._HFV = new FastLineSeries();
             this._LFV = new FastLineSeries();
@@ -180,14 +180,14 @@ namespace MelleTec.UI
             _unitsList.Add("10^3");
             _unitsList.Add("10^6");
             _unitsList.Add("10^9");
-            ((ComboBox)this.comboBoxUnits).ItemsSource = _unitsList;
+            this.comboBoxUnits.ItemsSource = _unitsList;
             comboBoxUnits.SelectedIndex = 1;
             comboBoxUnitsTot.SelectedIndex = Project.UnitsTot ? 1 : 0;
 
-            ((DisplayAxis)timeSeriesChart1.AxisY).Title = GetTranslation("lngAverageMonthlyFlow");
-            ((DisplayAxis)YAxisMinFlow).Title = GetTranslation("lngAverageMonthlyFlow");
-            ((DisplayAxis)YAxisDesignFlow).Title = GetTranslation("lngAverageMonthlyFlow");
-            ((DisplayAxis)chartCDLineSeries.AxisY).Title = GetTranslation("lngAverageMonthlyFlow");
+            timeSeriesChart1.AxisY.Title = GetTranslation("lngAverageMonthlyFlow");
+            YAxisMinFlow.Title = GetTranslation("lngAverageMonthlyFlow");
+            YAxisDesignFlow.Title = GetTranslation("lngAverageMonthlyFlow");
+            chartCDLineSeries.AxisY.Title = GetTranslation("lngAverageMonthlyFlow");
 
             #region Monthly Minimum & Design Flower
             _defaultMonthlyMin = new List<double>();
@@ -196,9 +196,9 @@ namespace MelleTec.UI
             _meanMonthly = new List<double>();
             for (int j = 0; j < 12; j++)
             {
-                _defaultMonthlyMin.Add((double)(0.0));
-                _defaultMonthlyMax.Add((double)(0.0));
-                _meanMonthly.Add((double)(0.0));
+                _defaultMonthlyMin.Add(0.0);
+                _defaultMonthlyMax.Add(0.0);
+                _meanMonthly.Add(0.0);
             }
 
             _summaryDFSliderSource = false;
@@ -208,7 +208,7 @@ namespace MelleTec.UI
             #endregion Monthly Minimum & Design Flower
 
             #region compareData
-            ((Chart)this.timeSeriesChart1).Series.Clear();
+            this.timeSeriesChart1.Series.Clear();
 
             _MonthlyAvgResults = new ObservableCollection<ObservableCollection<KeyValuePair<string, double>>>();
             barChartMonthlyAvg.DataContext = _MonthlyAvgResults;
