@@ -169,11 +169,11 @@ namespace MelleTec.Classes
         /// <summary>
         /// Determines if the frequency histogram refer to total flow in a given year, or average daily flow; safer to do total flow.
         /// </summary>
-        private bool _ReportReportFlowAsTotal;
+        private bool _reportFlowAsTotal;
         public bool ReportFlowAsTotal
         {
-            get { return _ReportReportFlowAsTotal; }
-            set { _ReportReportFlowAsTotal = value; }
+            get { return _reportFlowAsTotal; }
+            set { _reportFlowAsTotal = value; }
         }
 
         /// <summary>
@@ -667,7 +667,7 @@ namespace MelleTec.Classes
             DrySeasonLength = project._drySeasonLength;
             UpperRange = project._upperRange;
             LowerRange = project._lowerRange;
-            ReportFlowAsTotal = project._ReportReportFlowAsTotal;
+            ReportFlowAsTotal = project._reportFlowAsTotal;
             NorthernHemisphere = project._northernHemisphere;
 
             SetHFV = project._setHFV;
@@ -781,8 +781,6 @@ namespace MelleTec.Classes
         /// <returns></returns>
         public TimeSeries RescaleInput(TimeSeries inputTS)
         {
-            string oldUnits = UnitsOld;
-
             if (NewData)
                 UnitsOld = "1";
 
@@ -824,8 +822,6 @@ namespace MelleTec.Classes
         public double GetScaleFactor()
         {
             double factor = 1;
-            string oldUnits = UnitsOld;
-
             if (NewData)
                 UnitsOld = "1";
 
