@@ -73,7 +73,6 @@ namespace MelleTec.UI
 
                 AreaSeriesZENNODOR.Series.Clear();
 
-                TimeSeries baseline = new TimeSeries();
                 TimeSeries data1 = new TimeSeries();
                 TimeSeries data3 = new TimeSeries();
                 TimeSeries data5 = new TimeSeries();
@@ -124,21 +123,6 @@ namespace MelleTec.UI
                 AreaSeriesZENNODOR.Series.Add(area7);
                 AreaSeriesZENNODOR.Series.Add(areaBase);
 
-                List<string> colHeadings = new List<string>();
-
-                colHeadings.Add(GetTranslation("lngYear"));
-                colHeadings.Add(GetTranslation("lngHighFlowVolume"));
-                colHeadings.Add(GetTranslation("lngHighestMonthlyFlow"));
-                colHeadings.Add(GetTranslation("lngLowFlowVolume"));
-                colHeadings.Add(GetTranslation("lngLowestMonthlyFlow"));
-                colHeadings.Add(GetTranslation("lngPersistentlyHigherFlow"));
-                colHeadings.Add(GetTranslation("lngPersistentlyLowerFlow"));
-                colHeadings.Add(GetTranslation("lngPersistentlyVeryLow"));
-                colHeadings.Add(GetTranslation("lngSeasonalityFlowShift"));
-                colHeadings.Add(GetTranslation("lngFloodFlowInterval"));
-                colHeadings.Add(GetTranslation("lngZENNODORIndexScore"));
-
-
                 dataGridResults.ItemsSource = null;
                 dataGridResults.ItemsSource = _annualResultList;
 
@@ -174,8 +158,6 @@ namespace MelleTec.UI
 
         private AreaSeries CreateAreaSeries(string title, TimeSeries ts, string styleResourceKey)
         {
-            AreaSeries re;
-
             AreaSeries series = new AreaSeries()
             {
                 Title = title,
@@ -186,9 +168,7 @@ namespace MelleTec.UI
                 DataPointStyle = (Style)Resources[styleResourceKey]
             };
 
-            re = series;
-
-            return re;
+            return series;
         }
 
         private void DisplayStackPanelResults()
