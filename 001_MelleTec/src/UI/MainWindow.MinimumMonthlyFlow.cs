@@ -43,10 +43,10 @@ namespace MelleTec.UI
 				if (FFIMaxYears != 0 )
 					FFIFlood = MelleTec.Classes.ZENNODORMetrics.MinMonthlyFlowFFIflood(Project.Reference.CleanedTS, Project.StartMonth, Project.FFIrange);
 
-				List<double> dummy = new List<double>(MelleTec.Classes.ZENNODORMetrics.MinMonthlyFlowNoFFI(compHMF, compLMF, compLFV, compHFV, compPVL, compPLF));
+				List<double> minMonthlyFlow = new List<double>(MelleTec.Classes.ZENNODORMetrics.MinMonthlyFlowNoFFI(compHMF, compLMF, compLFV, compHFV, compPVL, compPLF));
 				double FFIFloodExtra = 0;
-                if (FFIFlood >= dummy.Max())
-					FFIFloodExtra = FFIFlood - dummy.Max();
+                if (FFIFlood >= minMonthlyFlow.Max())
+					FFIFloodExtra = FFIFlood - minMonthlyFlow.Max();
 
 				Project.MinMonthlyFlowTS = MelleTec.Classes.ZENNODORMetrics.MinMonthlyFlowGetTS(compHMF, compLMF, compLFV, compHFV, compPVL, compPLF, Project.FFIYrs, FFIMaxYears, FFIFlood, Project.Reference.CleanedTS);
 				Project.MinMonthlyFlowTSFullRecord = MelleTec.Classes.ZENNODORMetrics.MinMonthlyFlowGetTS(compHMF, compLMF, compLFV, compHFV, compPVL, compPLF, Project.FFIYrs, FFIMaxYears, FFIFlood, Project.Reference.ChartTS);
@@ -58,19 +58,19 @@ namespace MelleTec.UI
 				if (!Project.UnitsTot && Project.ReportFlowAsTotal)
 				{ 
 					//need to convert files to report as
-					for (int i = 0; i < dummy.Count; i++)
-						dummy[i] = ConvertMonthlyRatetoTot(dummy[i], i + 1);
+					for (int i = 0; i < minMonthlyFlow.Count; i++)
+						minMonthlyFlow[i] = ConvertMonthlyRatetoTot(minMonthlyFlow[i], i + 1);
 						
-					int index = dummy.IndexOf(dummy.Max()) + 1;
+					int index = minMonthlyFlow.IndexOf(minMonthlyFlow.Max()) + 1;
 					FFIFloodExtra = ConvertMonthlyRatetoTot(FFIFloodExtra, index);
 				}
 				if (Project.UnitsTot && !Project.ReportFlowAsTotal)
 				{
 					//need to convert files to report as
-					for (int i = 0; i < dummy.Count; i++)
-						dummy[i] = ConvertMonthlyTottoRate(dummy[i], i + 1);
+					for (int i = 0; i < minMonthlyFlow.Count; i++)
+						minMonthlyFlow[i] = ConvertMonthlyTottoRate(minMonthlyFlow[i], i + 1);
 					
-					int index = dummy.IndexOf(dummy.Max()) + 1;
+					int index = minMonthlyFlow.IndexOf(minMonthlyFlow.Max()) + 1;
 					FFIFloodExtra = ConvertMonthlyTottoRate(FFIFloodExtra, index);
 				}
 				//generate chart data if empty
@@ -78,18 +78,18 @@ namespace MelleTec.UI
 				if (_minMonthlyFlowResult == null)
 				{
 					_minMonthlyFlowResult = new ObservableCollection<KeyValuePair<string, double>>();
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"), Math.Round(dummy[0],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"), Math.Round(dummy[1],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"), Math.Round(dummy[2],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"), Math.Round(dummy[3],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string,double>(GetTranslation("lngShortMay"),Math.Round(dummy[4],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"), Math.Round(dummy[5],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"), Math.Round(dummy[6],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"), Math.Round(dummy[7],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"), Math.Round(dummy[8],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"), Math.Round(dummy[9],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"), Math.Round(dummy[10],4)));
-					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"), Math.Round(dummy[11],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"), Math.Round(minMonthlyFlow[0],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"), Math.Round(minMonthlyFlow[1],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortMarch"), Math.Round(minMonthlyFlow[2],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortApril"), Math.Round(minMonthlyFlow[3],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string,double>(GetTranslation("lngShortMay"),Math.Round(minMonthlyFlow[4],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJune"), Math.Round(minMonthlyFlow[5],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortJuly"), Math.Round(minMonthlyFlow[6],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortAugust"), Math.Round(minMonthlyFlow[7],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"), Math.Round(minMonthlyFlow[8],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortOctober"), Math.Round(minMonthlyFlow[9],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortNovember"), Math.Round(minMonthlyFlow[10],4)));
+					_minMonthlyFlowResult.Add(new KeyValuePair<string, double>(GetTranslation("lngShortDecember"), Math.Round(minMonthlyFlow[11],4)));
 
 					_minMonthlyFlowFFI = new ObservableCollection<KeyValuePair<string, double>>();
 					foreach (KeyValuePair<string, double> item in _minMonthlyFlowResult)
@@ -102,28 +102,28 @@ namespace MelleTec.UI
 
 					barChartMinMonthlyFlow.DataContext = resultData;
 				}
-				Project.MinMonthlyFlow = dummy;
-				UpdateMinFlowChartYAxis(dummy,FFIFloodExtra);
+				Project.MinMonthlyFlow = minMonthlyFlow;
+				UpdateMinFlowChartYAxis(minMonthlyFlow,FFIFloodExtra);
 
-				_minMonthlyFlowResult[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"), Math.Round(dummy[0],4));
-				_minMonthlyFlowResult[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"), Math.Round(dummy[1],4));
-				_minMonthlyFlowResult[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"), Math.Round(dummy[2],4));
-				_minMonthlyFlowResult[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"), Math.Round(dummy[3],4));
-				_minMonthlyFlowResult[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"), Math.Round(dummy[4],4));
-				_minMonthlyFlowResult[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"), Math.Round(dummy[5],4));
-				_minMonthlyFlowResult[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"), Math.Round(dummy[6],4));
-				_minMonthlyFlowResult[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"), Math.Round(dummy[7],4));
-				_minMonthlyFlowResult[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"), Math.Round(dummy[8],4));
-				_minMonthlyFlowResult[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"), Math.Round(dummy[9],4));
-				_minMonthlyFlowResult[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"), Math.Round(dummy[10],4));
-				_minMonthlyFlowResult[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"), Math.Round(dummy[11],4));
+				_minMonthlyFlowResult[0] = new KeyValuePair<string, double>(GetTranslation("lngShortJanuary"), Math.Round(minMonthlyFlow[0],4));
+				_minMonthlyFlowResult[1] = new KeyValuePair<string, double>(GetTranslation("lngShortFebruary"), Math.Round(minMonthlyFlow[1],4));
+				_minMonthlyFlowResult[2] = new KeyValuePair<string, double>(GetTranslation("lngShortMarch"), Math.Round(minMonthlyFlow[2],4));
+				_minMonthlyFlowResult[3] = new KeyValuePair<string, double>(GetTranslation("lngShortApril"), Math.Round(minMonthlyFlow[3],4));
+				_minMonthlyFlowResult[4] = new KeyValuePair<string, double>(GetTranslation("lngShortMay"), Math.Round(minMonthlyFlow[4],4));
+				_minMonthlyFlowResult[5] = new KeyValuePair<string, double>(GetTranslation("lngShortJune"), Math.Round(minMonthlyFlow[5],4));
+				_minMonthlyFlowResult[6] = new KeyValuePair<string, double>(GetTranslation("lngShortJuly"), Math.Round(minMonthlyFlow[6],4));
+				_minMonthlyFlowResult[7] = new KeyValuePair<string, double>(GetTranslation("lngShortAugust"), Math.Round(minMonthlyFlow[7],4));
+				_minMonthlyFlowResult[8] = new KeyValuePair<string, double>(GetTranslation("lngShortSeptember"), Math.Round(minMonthlyFlow[8],4));
+				_minMonthlyFlowResult[9] = new KeyValuePair<string, double>(GetTranslation("lngShortOctober"), Math.Round(minMonthlyFlow[9],4));
+				_minMonthlyFlowResult[10] = new KeyValuePair<string, double>(GetTranslation("lngShortNovember"), Math.Round(minMonthlyFlow[10],4));
+				_minMonthlyFlowResult[11] = new KeyValuePair<string, double>(GetTranslation("lngShortDecember"), Math.Round(minMonthlyFlow[11],4));
 
-				double max = dummy.Max();
-				int index2 = dummy.IndexOf(max);
+				double max = minMonthlyFlow.Max();
+				int maxIndex = minMonthlyFlow.IndexOf(max);
 
 				for (int i = 0; i < 12; i++)
 				{
-					_minMonthlyFlowFFI[i] = new KeyValuePair<string, double>(_minMonthlyFlowResult[i].Key, (i == index2 ? FFIFloodExtra : 0));
+					_minMonthlyFlowFFI[i] = new KeyValuePair<string, double>(_minMonthlyFlowResult[i].Key, (i == maxIndex ? FFIFloodExtra : 0));
 				}
 				UpdateMinVolumes();
 
@@ -134,26 +134,26 @@ namespace MelleTec.UI
 
 		private double ConvertMonthlyRatetoTot(double Flowm3s, int Month)
 		{
-			List<double> DaysPerMonth = new List<double>() { 2.6784E6, 2.4408E6, 2.6784E6, 2.592E6, 2.6784E6, 2.592E6, 2.6784E6, 2.6784E6, 2.592E6, 2.6784E6, 2.592E6, 2.6784E6 };
-			return DaysPerMonth[Month - 1] * Flowm3s;
+			List<double> SecondsPerMonth = new List<double>() { 2.6784E6, 2.4408E6, 2.6784E6, 2.592E6, 2.6784E6, 2.592E6, 2.6784E6, 2.6784E6, 2.592E6, 2.6784E6, 2.592E6, 2.6784E6 };
+			return SecondsPerMonth[Month - 1] * Flowm3s;
 		}
 
-		private double ConvertMonthlyTottoRate(double Flowm3s, int Month)
+		private double ConvertMonthlyTottoRate(double Flowm3, int Month)
 		{
-			List<double> DaysPerMonth = new List<double>();
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.4408E6);
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.592E6);
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.592E6);
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.592E6);
-			DaysPerMonth.Add(2.6784E6);
-			DaysPerMonth.Add(2.592E6);
-			DaysPerMonth.Add(2.6784E6);
-			return Flowm3s / DaysPerMonth[Month - 1];
+			List<double> SecondsPerMonth = new List<double>();
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.4408E6);
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.592E6);
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.592E6);
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.592E6);
+			SecondsPerMonth.Add(2.6784E6);
+			SecondsPerMonth.Add(2.592E6);
+			SecondsPerMonth.Add(2.6784E6);
+			return Flowm3 / SecondsPerMonth[Month - 1];
 		}
 
 		private double CalcIFDforMinFlow(int FFIMaxYears)
@@ -178,7 +178,6 @@ namespace MelleTec.UI
 			//ensure everything is in m3 and seconds not days for calcluation
 			TimeSeries locTSmin = new TimeSeries();
 			TimeSeries locTSannuall = new TimeSeries();
-			TimeSeries locTSAnnTot = new TimeSeries();
 			TimeSeries locTSTot = new TimeSeries();
 			
 			locTSmin = Project.MinMonthlyFlowTS.Clone();
@@ -188,7 +187,6 @@ namespace MelleTec.UI
 				//covert to total since annual totals normally reported as such
 				locTSTot = Project.Reference.CleanedTS.ConvertMonthlyAvgToTot();
 				locTSannuall = locTSmin.ConvertMonthlyAvgToTot();
-				locTSAnnTot = locTSmin.ConvertMonthlyAvgToTot();
 
 				//calc average
 				Project.MinAvgFlow = locTSmin.Average();
