@@ -363,8 +363,7 @@ namespace MelleTec.UI
         private void hyperlinkDFSimpleTS_Click(object sender, RoutedEventArgs e)
         {
             DesignSimpleCounter += 1;
-            TimeSeries resultTimeSeries = new TimeSeries();
-            resultTimeSeries = MakeDFTS(Project.Reference.ChartTS, Project.DesignMonthValues, Project.DesignExtraFlow, Project.DesignReturnPeriod);
+            TimeSeries resultTimeSeries = MakeDFTS(Project.Reference.ChartTS, Project.DesignMonthValues, Project.DesignExtraFlow, Project.DesignReturnPeriod);
 
             resultTimeSeries.Name = GetTranslation("lngDesignSimple") + DesignSimpleCounter;
 
@@ -421,34 +420,32 @@ namespace MelleTec.UI
                 labelFFIDF.Content = Project.DFFFIResult;
                 labelIFDDF.Content = Project.DFIFDResult;
 
-                TimeSeries ts_Baseline_Volume = new TimeSeries();
                 TimeSeries ts_DFmimicTS_Volume = new TimeSeries();
-                TimeSeries ts_DFmimicTS_Rate = new TimeSeries();
+                TimeSeries ts_Baseline_Volume = new TimeSeries();
 
                 // set the units of the chart
                 // This box is a report summary point which always reports in volume with percentage of mean baseline annual volume
                 if (!Project.UnitsTot)
                 {
-                    ts_DFmimicTS_Rate = Project.Reference.CleanedTS.ConvertMonthlyAvgToTot();
-                    ts_Baseline_Volume = TS.ConvertMonthlyAvgToTot();
+                    ts_Baseline_Volume = Project.Reference.CleanedTS.ConvertMonthlyAvgToTot();
                     ts_DFmimicTS_Volume = TS.ConvertMonthlyAvgToTot();
                     Project.DFAvgFlow = TS.Average();
                 }
 
                 else
                 {
-                    ts_DFmimicTS_Rate = Project.Reference.CleanedTS.Clone();
-                    ts_Baseline_Volume = TS.Clone();
+                    ts_Baseline_Volume = Project.Reference.CleanedTS.Clone();
+                    ts_DFmimicTS_Volume = TS.Clone();
                     Project.DFAvgFlow = TS.ConvertMonthlyTotToAvg().Average();
                 }
 
                 // Calculate the annual volume in each case
-                ts_DFmimicTS_Rate = ts_DFmimicTS_Rate.SeasonTotalsTS(Project.Reference.CleanedTS.GetKey(0).Month, 12);
                 ts_Baseline_Volume = ts_Baseline_Volume.SeasonTotalsTS(Project.Reference.CleanedTS.GetKey(0).Month, 12);
+                ts_DFmimicTS_Volume = ts_DFmimicTS_Volume.SeasonTotalsTS(Project.Reference.CleanedTS.GetKey(0).Month, 12);
 
                 // Means of the annual volume at each site
-                double basemean = ts_DFmimicTS_Rate.Average();
-                double mimicmean = ts_Baseline_Volume.Average();
+                double basemean = ts_Baseline_Volume.Average();
+                double mimicmean = ts_DFmimicTS_Volume.Average();
 
                 // Percentage annual activity reported by DF from simple descriptors
                 Project.DFAnnPercent = (mimicmean / basemean) * 100;
