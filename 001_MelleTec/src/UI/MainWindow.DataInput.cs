@@ -71,9 +71,9 @@ namespace MelleTec.UI
                 _list = FileReader.ReadSeries(RawFile);
 
                 FileInfo fi = new FileInfo(filedialog.FileName);
-                string Test = fi.Name.Replace(fi.Extension, "");
+                string seriesName = fi.Name.Replace(fi.Extension, "");
                 TimeSeries CandidateSeries = _list[0];
-                CandidateSeries.Name = Test;
+                CandidateSeries.Name = seriesName;
 
                 NewDataLoaded(CandidateSeries, !Project.HasReference(), !Project.HasTest());
                 Project.NewData = false;
@@ -229,7 +229,7 @@ namespace MelleTec.UI
             else labelGapWarning.Content = "";
         }
 
-        private void comboBoxRefStartYr_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void comboBoxRefStartYr_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (comboBoxRefStartYr.SelectedItem != null)
             {
@@ -250,7 +250,7 @@ namespace MelleTec.UI
             }
         }
 
-        private void comboBoxRefEndYr_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void comboBoxRefEndYr_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (comboBoxRefEndYr.SelectedItem != null)
             {
@@ -271,7 +271,7 @@ namespace MelleTec.UI
             }
         }
 
-        private void comboBoxTestStartYr_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void comboBoxTestStartYr_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if(comboBoxTestStartYr.SelectedItem != null)
             {
@@ -292,7 +292,7 @@ namespace MelleTec.UI
             }
         }
 
-        private void comboBoxTestEndYr_SelectionChanged_1(object sender, SelectionChangedEventArgs e)
+        private void comboBoxTestEndYr_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if(comboBoxTestEndYr.SelectedItem != null)
             {
