@@ -613,7 +613,6 @@ namespace MelleTec.UI
                         string filename = saveDlg.FileName;
                         try
                         {
-                            RenderTargetBitmap bmp = new RenderTargetBitmap(180, 180, 120, 96, PixelFormats.Pbgra32);
                             UIElement iElem = new UIElement();
                             if (tabControlResults.SelectedIndex == 0) iElem = gridZENNODORResults;
                             if (tabControlResults.SelectedIndex == 1) iElem = gridLineChart;
@@ -627,7 +626,7 @@ namespace MelleTec.UI
                                 if (tabControl1.SelectedIndex == 1) iElem = gridCDMonthlyAvg;
                             }
 
-                            bmp = FileIO.GetJpgImage(iElem, 1, 100);
+                            RenderTargetBitmap bmp = FileIO.GetJpgImage(iElem, 1, 100);
                             JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                             encoder.Frames.Add(BitmapFrame.Create(bmp));
                             //Save file to disk

@@ -250,15 +250,13 @@ namespace MelleTec.UI
 
         private string ConvertMonthNumtoName(int i)
         {
-            string month = "";
-            List<string> _monthNamesEng = new List<string>(new string[] { GetTranslation("lngJanuary"), GetTranslation("lngFebruary"), GetTranslation("lngMarch"), 
+            List<string> monthNames = new List<string>(new string[] { GetTranslation("lngJanuary"), GetTranslation("lngFebruary"), GetTranslation("lngMarch"), 
                                                                         GetTranslation("lngApril"), GetTranslation("lngMay"), GetTranslation("lngJune"), 
                                                                         GetTranslation("lngJuly"), GetTranslation("lngAugust"), 
                                                                         GetTranslation("lngSeptember"), GetTranslation("lngOctober"),GetTranslation("lngNovember"), 
                                                                         GetTranslation("lngDecember")
                                                                         });
-            month = _monthNamesEng[i-1];
-            return month;
+            return monthNames[i-1];
         }
 
         private void UpdateMonthName()
