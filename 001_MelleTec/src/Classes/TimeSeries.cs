@@ -158,10 +158,8 @@ namespace MelleTec.Classes
                 sumFlows = 0;
 
             }
-            int minVal = 0;
-            minVal = sumDrySeason.IndexOf(sumDrySeason.Min()) + 1;
 
-            return minVal;
+            return sumDrySeason.IndexOf(sumDrySeason.Min()) + 1;
         }
 
         public int DrySeasonStartMovingAvg(int dryLength)
@@ -185,22 +183,20 @@ namespace MelleTec.Classes
             }
 
             // ASSERTION: flowTimeSeriesMonthlyMedians is a list of 12 Decimals
-            int minVal = 0;
-            minVal = flowTimeSeriesMonthlyMedians.IndexOf(flowTimeSeriesMonthlyMedians.Min()) + 1;
 
-            return minVal;
+            return flowTimeSeriesMonthlyMedians.IndexOf(flowTimeSeriesMonthlyMedians.Min()) + 1;
         }
 
         public int WetSeasonStartMovingAvg(int wetLength)
         {
             TimeSeries monthlyTS = this.Clone();
 
-            TimeSeries drySeasonTS = MovingAverage(monthlyTS, wetLength);
+            TimeSeries wetSeasonTS = MovingAverage(monthlyTS, wetLength);
 
-            // ASSERTION: drySeasonTS is monthly flows Moving average.
+            // ASSERTION: wetSeasonTS is monthly flows Moving average.
             List<List<double?>> flowTimeSeriesMonthlyLists = new List<List<double?>>();
 
-            flowTimeSeriesMonthlyLists = drySeasonTS.GetMonthlyLists();
+            flowTimeSeriesMonthlyLists = wetSeasonTS.GetMonthlyLists();
 
             // ASSERTION: flowTimeSeriesMonthlyLists is the TimeSeries
             // broken down into 12 lists of 12 climatological months with numbers.
@@ -228,17 +224,14 @@ namespace MelleTec.Classes
             // the sequence will not work
             double maxVal = 0;
             int j = 0;
-            TimeSeries minFlows = new TimeSeries();
-            int month = 0;
+            TimeSeries maxFlows = new TimeSeries();
             int i = 0;
             while (i < (Count - 1))
             {
-                month = rawTS.GetKey(i).Month;
                 if (rawTS.GetKey(i).Month == startMonth)
                 {
                     maxVal = (double)rawTS.ElementAt(i );
-                    DateTime nextYear = new DateTime();
-                    nextYear = rawTS.GetKey(i).AddYears(1);
+                    DateTime nextYear = rawTS.GetKey(i).AddYears(1);
 
                     do
                     {
@@ -249,7 +242,7 @@ namespace MelleTec.Classes
                         i++;
                     }
                     while ((i < rawTS.Count) && (rawTS.GetKey(i) < nextYear));
-                    minFlows.Add(new System.DateTime(yearsOfData[j], 1, 1), maxVal);
+                    maxFlows.Add(new System.DateTime(yearsOfData[j], 1, 1), maxVal);
                     j++;
                     maxVal = 0;
                 }
@@ -258,7 +251,7 @@ namespace MelleTec.Classes
 
             }
 
-            return minFlows;
+            return maxFlows;
         }
 
         public TimeSeries MinMonthlyflows(int startMonth)
@@ -276,8 +269,7 @@ namespace MelleTec.Classes
                 if (rawTS.GetKey(i).Month == startMonth)
                 {
                     minVal = (double)rawTS.ElementAt(i);
-                    DateTime nextYear = new DateTime();
-                    nextYear = rawTS.GetKey(i).AddYears(1);
+                    DateTime nextYear = rawTS.GetKey(i).AddYears(1);
 
                     do
                     {
@@ -434,15 +426,12 @@ namespace MelleTec.Classes
             int j = 0;
             TimeSeries SeasonTotalflows = new TimeSeries();
 
-            int month = 0;
             int i = 0;
             while (i < Count-1)
             {
-                month = rawTS.GetKey(i).Month;
                 if (rawTS.GetKey(i).Month == startMonth)
                 {
-                    DateTime nextYear = new DateTime();
-                    nextYear = rawTS.GetKey(i).AddMonths(seasLength);
+                    DateTime seasonEnd = rawTS.GetKey(i).AddMonths(seasLength);
 
                     do
                     {
@@ -451,7 +440,7 @@ namespace MelleTec.Classes
                         // so unessesary code not executed
                         i++;
                     }
-                    while ((i < Count) && (rawTS.GetKey(i) < nextYear));
+                    while ((i < Count) && (rawTS.GetKey(i) < seasonEnd));
                     SeasonTotalflows.Add(new System.DateTime(yearsOfData[j], 1, 1), valTot);
                     j++;
                     valTot = 0;
@@ -476,15 +465,12 @@ namespace MelleTec.Classes
             int j = 0;
             TimeSeries SeasonMaxflows = new TimeSeries();
 
-            int month = 0;
             int i = 0;
             while (i < Count-1)
             {
-                month = rawTS.GetKey(i).Month;
                 if (rawTS.GetKey(i).Month == startMonth)
                 {
-                    DateTime nextYear = new DateTime();
-                    nextYear = rawTS.GetKey(i).AddMonths(seasLength);
+                    DateTime seasonEnd = rawTS.GetKey(i).AddMonths(seasLength);
 
                     do
                     {
@@ -494,7 +480,7 @@ namespace MelleTec.Classes
                         // so unessesary code not executed
                         i++;
                     }
-                    while ((i < Count) && (rawTS.GetKey(i) < nextYear));
+                    while ((i < Count) && (rawTS.GetKey(i) < seasonEnd));
                     SeasonMaxflows.Add(new System.DateTime(yearsOfData[j], 1, 1), valMax);
                     j++;
                     valMax = 0;
@@ -509,8 +495,6 @@ namespace MelleTec.Classes
 
         public TimeSeries RankFlow()
         {
-            List<List<TimeSeries>> AllTimeSeries = new List<List<TimeSeries>>();
-
             DateTime yearStart = new DateTime();
             yearStart = GetKey(0);
             DateTime yearEnd = new DateTime();
@@ -546,8 +530,7 @@ namespace MelleTec.Classes
             List<int> rankQ50Values = new List<int>();
             foreach (double num in Q50)
             {
-                double newDouble = (double)num;
-                rankQ50Values.Add(rankQ50.IndexOf(newDouble));
+                rankQ50Values.Add(rankQ50.IndexOf(num));
             }
             return rankQ50Values;
         }
@@ -815,7 +798,6 @@ namespace MelleTec.Classes
             TimeSeries Regular = new TimeSeries(this.Name);
             int daysGap = 0;
             int monthGap = 0;
-            int numLoops = 0;
 
             DateTime thisDt = this.GetKey(0);
             DateTime rawDt = this.GetKey(0);
@@ -877,7 +859,6 @@ namespace MelleTec.Classes
                 previousDt = previousDt.AddDays(daysGap);
 
                 prevVal = null;
-                numLoops++;
 
             }
             while (previousDt <= lastRaw);
@@ -888,7 +869,6 @@ namespace MelleTec.Classes
         {
             TimeSeries noGaps = new TimeSeries(this.Name);
             double? monthData = 0;
-            int month = 0;
             noGaps = this.Clone();
             if (!IsGapFree())
             {
@@ -898,7 +878,6 @@ namespace MelleTec.Classes
                 {
                     if (this.ElementAt(i) == null)
                     {
-                        month = this.GetKey(i).Month;
                         monthData = aggregates[this.GetKey(i).Month - 1];
                         if (monthData == null)
                             monthData = 0;
