@@ -539,8 +539,7 @@ namespace MelleTec.Classes
                 if (ZeroIndicator < 0) ZeroIndicator = 0;
                 AboveFFI.Add(kvp.Key, ZeroIndicator);
             }
-            TimeSeries mono = new TimeSeries(AboveFFI.MinMonthlyflows(startMonth));
-            return mono;
+            return new TimeSeries(AboveFFI.MinMonthlyflows(startMonth));
         }
 
         /// <summary>
@@ -650,12 +649,10 @@ namespace MelleTec.Classes
 
             if (score != 0)
             {
-                double HighFlowScore = score * lower;
-                if (score > 0.75) HighFlowScore = lower;
+                double targetPercentile = score * lower;
+                if (score > 0.75) targetPercentile = lower;
                 TimeSeries ref_MonthlyMin = RefTS.MinMonthlyflows(StartMonth); 
-                double LMF_Flow = 0;
-
-                LMF_Flow = (double)ref_MonthlyMin.Percentile(HighFlowScore);
+                double LMF_Flow = (double)ref_MonthlyMin.Percentile(targetPercentile);
                 for (int i = 0; i < 12; i++)
                 {
                     LMF_MonthlyList.Add(LMF_Flow);
@@ -698,22 +695,22 @@ namespace MelleTec.Classes
         public static List<double> MinMonthlyFlowHMF(TimeSeries RefTS, double lower, double score)
         {
             List<double> HMF_MonthlyList = new List<double>();
-            List<double> refMonthlyList75pct = new List<double>();
+            List<double> refMonthlyMedians = new List<double>();
             if (score != 0)
             {
                 int Start_Month = RefTS.GetKey(0).Month;
-                double HighFlowScore = score * (lower / 100) * 100;
+                double targetPercentile = score * (lower / 100) * 100;
                 TimeSeries ref_MonthlyMax = new TimeSeries(RefTS.MaxMonthlyflows(Start_Month));
                 List<List<double?>> ref_MonthlyList = new List<List<double?>>(RefTS.GetMonthlyLists());
 
                 for (int i = 0; i < 12; i++)
                 {
-                    refMonthlyList75pct.Add(GetPercentileFromList(ref_MonthlyList[i], 50));
+                    refMonthlyMedians.Add(GetPercentileFromList(ref_MonthlyList[i], 50));
                 }
-                int indexToUse = refMonthlyList75pct.IndexOf(refMonthlyList75pct.Max());
+                int indexToUse = refMonthlyMedians.IndexOf(refMonthlyMedians.Max());
                 for (int i = 0; i < 12; i++)
                 {
-                    if (i == indexToUse) HMF_MonthlyList.Add((double)ref_MonthlyMax.Percentile(HighFlowScore));
+                    if (i == indexToUse) HMF_MonthlyList.Add((double)ref_MonthlyMax.Percentile(targetPercentile));
                     else HMF_MonthlyList.Add(0);
                 }
             }
@@ -733,7 +730,7 @@ namespace MelleTec.Classes
             //don't want to add the zeroes now, we will add the zeroes after we find the amount to minus from the master design flow
             if (score != 0)
             {
-                double HighFlowScore = score * (lower / 100) * 100;
+                double targetPercentile = score * (lower / 100) * 100;
                 //Season Totals for either LFV or HFV
                 TimeSeries ref_SeasonTotalTS = new TimeSeries(RefTS.SeasonTotalsTS(SeasStart, SeasLength));
                 List<double?> ref_SeasonTotal = new List<double?>();
@@ -741,7 +738,7 @@ namespace MelleTec.Classes
                 {
                     ref_SeasonTotal.Add((double)day.Value);
                 }
-                double HFV_Volume = GetPercentileFromList(ref_SeasonTotal, HighFlowScore);
+                double HFV_Volume = GetPercentileFromList(ref_SeasonTotal, targetPercentile);
                 SeasStart -= 1;
                 int EndMonth = SeasStart + SeasLength;
                 if (EndMonth > 11) EndMonth -= 12;
@@ -785,8 +782,7 @@ namespace MelleTec.Classes
         }
         public static double MinMonthlyFlowFFIflood(TimeSeries RefTS, int startMonth, double FFIRange)
         {
-            TimeSeries FFIMonths = new TimeSeries();
-            FFIMonths = RefTS.MaxMonthlyflows(startMonth);
+            TimeSeries FFIMonths = RefTS.MaxMonthlyflows(startMonth);
             double Flood = Math.Round((double)FFIMonths.Percentile(FFIRange), 3);
             return Flood;
         }
@@ -932,14 +928,14 @@ namespace MelleTec.Classes
                     lessThanOrEqualValues += 1;
                     if ((testval - kvp.Value) < lowerLimitDifference)
                     {
-                        lowerLimitDifference = (double)testval - (double)kvp.Value;
+                        lowerLimitDifference = testval - (double)kvp.Value;
                     }
                 }
                 if (kvp.Value > testval)
                 {
                     if ((kvp.Value - testval) < upperLimitDifference)
                     {
-                        upperLimitDifference = (double)kvp.Value - (double)testval;
+                        upperLimitDifference = (double)kvp.Value - testval;
                     }
                 }
                 else if (kvp.Value == testval)
@@ -965,7 +961,7 @@ namespace MelleTec.Classes
             PercentileValue = 0;
             if (lowerLimitDifference != 0)
             {
-                PercentileValue = ((double)lowerLimitDifference / ((double)upperLimitDifference + (double)lowerLimitDifference)) * (upper - lower) + lower;
+                PercentileValue = (lowerLimitDifference / (upperLimitDifference + lowerLimitDifference)) * (upper - lower) + lower;
             }
             else PercentileValue = lower;
             return PercentileValue;
@@ -991,11 +987,11 @@ namespace MelleTec.Classes
                 if (tempval <= testval)
                 {
                     lessThanOrEqualValues += 1;
-                    if ((testval - tempval) < lowerLimitDifference) lowerLimitDifference = (double)testval.Value - (double)tempval;
+                    if ((testval - tempval) < lowerLimitDifference) lowerLimitDifference = testval.Value - tempval;
                 }
                 if (tempval > testval)
                 {
-                    if ((tempval - testval) < upperLimitDifference) upperLimitDifference = (double)tempval - (double)testval.Value;
+                    if ((tempval - testval) < upperLimitDifference) upperLimitDifference = tempval - testval.Value;
                 }
                 else if (tempval == testval)
                 {
@@ -1018,7 +1014,7 @@ namespace MelleTec.Classes
             if (upperLimitDifference == double.MaxValue) upperLimitDifference = 0;
 
             PercentileValue = 0;
-            if (lowerLimitDifference != 0) PercentileValue = ((double)lowerLimitDifference / ((double)upperLimitDifference + (double)lowerLimitDifference)) * (upper - lower) + lower;
+            if (lowerLimitDifference != 0) PercentileValue = (lowerLimitDifference / (upperLimitDifference + lowerLimitDifference)) * (upper - lower) + lower;
             else PercentileValue = lower;
             return PercentileValue;
         }
@@ -1030,36 +1026,36 @@ namespace MelleTec.Classes
         /// <returns></returns>
         public static double GetPercentileFromList(List<double?> data, double p)
         {
-            List<double?> _internal_data = new List<double?>(data);
-            _internal_data.Sort();
+            List<double?> sortedData = new List<double?>(data);
+            sortedData.Sort();
             if (p >= 100d)
-                return (double)_internal_data[_internal_data.Count - 1];
+                return (double)sortedData[sortedData.Count - 1];
 
-            double _n = 0;
-            double _n1 = 0;
-            double n = (p / 100d) * ((double)_internal_data.Count - 1) + 1d;
-            if (_internal_data.Count > 1)
+            double leftNumber = 0;
+            double rightNumber = 0;
+            double n = (p / 100d) * ((double)sortedData.Count - 1) + 1d;
+            if (sortedData.Count > 1)
             {
                 if (n == 1)
                 {
-                    _n = (double)_internal_data[0];
-                    _n1 = (double)_internal_data[0];
+                    leftNumber = (double)sortedData[0];
+                    rightNumber = (double)sortedData[0];
                 }
-                else if (n > 1d && n < (double)_internal_data.Count)
+                else if (n > 1d && n < (double)sortedData.Count)
                 {
-                    _n = (double)_internal_data[(int)(Math.Floor(n) - 1)];
-                    _n1 = (double)_internal_data[(int)(Math.Floor(n))];
+                    leftNumber = (double)sortedData[(int)(Math.Floor(n) - 1)];
+                    rightNumber = (double)sortedData[(int)(Math.Floor(n))];
                 }
                 else
                 {
-                    _n = (double)_internal_data[_internal_data.Count - 1];
-                    _n1 = (double)_internal_data[_internal_data.Count - 1];
+                    leftNumber = (double)sortedData[sortedData.Count - 1];
+                    rightNumber = (double)sortedData[sortedData.Count - 1];
                 }
             }
-            if (_n == _n1)
-                return _n;
+            if (leftNumber == rightNumber)
+                return leftNumber;
             double delta = n - Math.Floor(n);
-            return _n + delta * (_n1 - _n);
+            return leftNumber + delta * (rightNumber - leftNumber);
         }
 
         #endregion
@@ -1090,9 +1086,7 @@ namespace MelleTec.Classes
             int ffiRange, int ffiYrs, int ffiZeroYrs)
         {
             TimeSeries tempMinTS = new TimeSeries();
-            TimeSeries designTS = new TimeSeries();
-
-            designTS = (TimeSeries)refTS.Clone();
+            TimeSeries designTS = refTS.Clone();
             designTS.Name = "newflowtest";
 
             //In case this gets used across a number of days collapsed on the last year (not fit to a full calendar year)
@@ -1126,7 +1120,7 @@ namespace MelleTec.Classes
             //set a list of lists of the reference flows for each month
             List<List<double?>> ref_MonthlyList = refTS.GetMonthlyLists();
             //monthly lower bounds used by the rescale (kept at zero)
-            List<double> refMax = new List<double>();
+            List<double> refMin = new List<double>();
             //store the maximum possible values for each month
             List<double> refMaxVal = new List<double>();
             //store the 20pct line of the reference flow timeseries
@@ -1134,7 +1128,7 @@ namespace MelleTec.Classes
             //list of 20pct values from input reference time series
             List<double> ref25PctList = new List<double>();
             //25pct values of the design flow time series, appended after each pass
-            List<double> ref25MaxPctDist = new List<double>();
+            List<double> design25PctList = new List<double>();
             //used to track the month by month difference from the percentile line (difference/percentile value); the scale for each month
             List<double> ref25PctDist = new List<double>();
             //updated design flow timeseries as we go
@@ -1145,7 +1139,7 @@ namespace MelleTec.Classes
             //initialize the lists
             for (int i = 0; i < 12; i++)
             {
-                refMax.Add(0);
+                refMin.Add(0);
                 refMaxVal.Add(ref_MonthlyList[i].Max().Value);
                 ref25PctList.Add((double)ref_25pct[i]);
                 ref25PctDist.Add((ref25PctList[i] - MonthlyMinValues[i]) / ref25PctList[i]);
@@ -1164,10 +1158,10 @@ namespace MelleTec.Classes
                     double val = designTS.ElementAt(i).Value;
                     //GET THIS MONTH NUMBER AND THE MAX FLOW THAT YEAR
                     int monthNumber = designTS.GetKey(i).Month;
-                    double maxThisWYear = (double)refTS.MaxvalueThisYear(designTS.GetKey(i), startMonth).Value;
+                    double maxThisWYear = refTS.MaxvalueThisYear(designTS.GetKey(i), startMonth).Value;
                     double minThisWYear = 0;
                     double todayRefFlow = (double)refTS[designTS.GetKey(i)];
-                    avgTotalMonthlyScaleFactor = GetLinearRescale(val, monthNumber, ref25PctList, refMaxVal, ref25PctDist, refMax, maxThisWYear, minThisWYear, todayRefFlow);
+                    avgTotalMonthlyScaleFactor = GetLinearRescale(val, monthNumber, ref25PctList, refMaxVal, ref25PctDist, refMin, maxThisWYear, minThisWYear, todayRefFlow);
 
                     if (avgTotalMonthlyScaleFactor >= 1) avgTotalMonthlyScaleFactor = 1;
 
@@ -1178,16 +1172,16 @@ namespace MelleTec.Classes
                 ZENNODORMetrics newMetrics = CalculateZENNODORScores(refTS, designTS, startMonth, drySeasonLength, upperRange, lowerRange, phfRange, pvlRange, ffiRange, ffiYrs, ffiZeroYrs);
 
                 List<double> newDesignFlow_ZENNODOR_list_Pct = new List<double>();
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.HFV.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.LFV.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.HMF.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.LMF.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.PHF.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.PLF.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.PVL.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.SFS.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.FFI.Average());
-                newDesignFlow_ZENNODOR_list_Pct.Add((double)newMetrics.ZENNODOR.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.HFV.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.LFV.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.HMF.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.LMF.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.PHF.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.PLF.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.PVL.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.SFS.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.FFI.Average());
+                newDesignFlow_ZENNODOR_list_Pct.Add(newMetrics.ZENNODOR.Average());
                 max_ZENNODOR_diff = 0;
                 for (int i = 0; i < newDesignFlow_ZENNODOR_list_Pct.Count - 1; i++)
                 {
@@ -1199,8 +1193,8 @@ namespace MelleTec.Classes
 
                 for (int i = 0; i < 12; i++)
                 {
-                    ref25MaxPctDist.Add((double)newDesignFlow25Pct[i]);
-                    ref25PctDist[i] = ((ref25MaxPctDist[12 * ntimes + i] - MonthlyMinValues[i]) / ref25MaxPctDist[12 * ntimes + i]) * (1 + Math.Abs(max_ZENNODOR_diff));
+                    design25PctList.Add((double)newDesignFlow25Pct[i]);
+                    ref25PctDist[i] = ((design25PctList[12 * ntimes + i] - MonthlyMinValues[i]) / design25PctList[12 * ntimes + i]) * (1 + Math.Abs(max_ZENNODOR_diff));
                 }
 
                 newDesignFlowTestLists.Add(designTS.Clone());
