@@ -63,16 +63,16 @@ namespace MelleTec.UI
         }
         private void menuItemShowHide_Click(object sender, RoutedEventArgs e)
         {
-            bool test = (bool)((MenuItem)sender).IsChecked;
+            bool isVisible = ((MenuItem)sender).IsChecked;
             // Get the SelectItem from the listBoxLegend
             TimeSeriesData timeSeriesData = (TimeSeriesData)this.listBoxLegend.SelectedItem;
             // Apply the method set visibility property in Project
-            this.Project.SetVisibility(timeSeriesData, test);
+            this.Project.SetVisibility(timeSeriesData, isVisible);
             // Get the SelectItem index from the listBoxLegend
             int numIndex = this.listBoxLegend.SelectedIndex;
             // Get the line series from the SelectIndex            
             FastLineSeries lineSerie = (FastLineSeries)this.timeSeriesChart1.Series[numIndex];
-            lineSerie.Visibility = ((test == true) ? Visibility.Visible : Visibility.Collapsed);
+            lineSerie.Visibility = (isVisible ? Visibility.Visible : Visibility.Collapsed);
         }
 
         private void menuItemDeleteTimeSeries_Click(object sender, RoutedEventArgs e)

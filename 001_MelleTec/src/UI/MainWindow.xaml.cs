@@ -189,7 +189,7 @@ namespace MelleTec.UI
             YAxisDesignFlow.Title = GetTranslation("lngAverageMonthlyFlow");
             chartCDLineSeries.AxisY.Title = GetTranslation("lngAverageMonthlyFlow");
 
-            #region Monthly Minimum & Design Flower
+            #region Monthly Minimum & Design Flow
             _defaultMonthlyMin = new List<double>();
             _defaultMonthlyMax = new List<double>();
             _monthlyProportion = new List<double>();
@@ -205,7 +205,7 @@ namespace MelleTec.UI
 
             labelWaterLevelNoResultMin.Visibility = Visibility.Collapsed;
             labelWaterLevelNoResultDesign.Visibility = Visibility.Collapsed;
-            #endregion Monthly Minimum & Design Flower
+            #endregion Monthly Minimum & Design Flow
 
             #region compareData
             this.timeSeriesChart1.Series.Clear();

@@ -167,7 +167,7 @@ namespace MelleTec.UI
             _loaded = true;
         }
 
-        #region Old Wet and dry years yr s
+        #region Report year
         private void radioButtonLowFlowStart_Checked(object sender, RoutedEventArgs e)
         {
             if (_loaded)
