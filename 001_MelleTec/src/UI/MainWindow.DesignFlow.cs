@@ -141,7 +141,7 @@ namespace MelleTec.UI
 
                 if (s != null)
                 {
-                    int monthIndex = _monthNames.IndexOf(s.Name);
+                    int monthIndex = Convert.ToInt32(cm.Tag);
                     Project.DesignMonthMin[monthIndex] = s.Value;
                     if (Project.DesignMonthMin[monthIndex] > Project.DesignMonthValues[monthIndex]) Project.DesignMonthValues[monthIndex] = Project.DesignMonthMin[monthIndex];
                     if (Project.DesignMonthMin[monthIndex] > Project.DesignMonthMax[monthIndex]) Project.DesignMonthMin[monthIndex] = Project.DesignMonthMax[monthIndex];
@@ -164,7 +164,7 @@ namespace MelleTec.UI
 
                 if (s != null)
                 {
-                    int monthIndex = _monthNames.IndexOf(s.Name);
+                    int monthIndex = Convert.ToInt32(cm.Tag);
                     Project.DesignMonthMax[monthIndex] = s.Value;
                     if (Project.DesignMonthMax[monthIndex] < Project.DesignMonthValues[monthIndex]) Project.DesignMonthValues[monthIndex] = Project.DesignMonthMax[monthIndex];
                     if (Project.DesignMonthMin[monthIndex] > Project.DesignMonthMax[monthIndex]) Project.DesignMonthMin[monthIndex] = Project.DesignMonthMax[monthIndex];
@@ -187,7 +187,7 @@ namespace MelleTec.UI
 
                 if (s != null)
                 {
-                    int monthIndex = _monthNames.IndexOf(s.Name);
+                    int monthIndex = Convert.ToInt32(cm.Tag);
                     Project.DesignMonthValues[monthIndex] = s.Value;
                     s.IsEnabled = false;
 
@@ -212,7 +212,7 @@ namespace MelleTec.UI
 
                 if (s != null)
                 {
-                    int monthIndex = _monthNames.IndexOf(s.Name);
+                    int monthIndex = Convert.ToInt32(cm.Tag);
                     Project.DesignMonthMin[monthIndex] = _defaultMonthlyMin[monthIndex];
                     Project.DesignMonthMax[monthIndex] = _defaultMonthlyMax[monthIndex];
                     s.IsEnabled = true;
