@@ -1308,13 +1308,13 @@ namespace MelleTec.Classes
                 else if (position > 1 && position < data.Count)
 
                 {
-                    leftNumber = (double)data[(int)Math.Floor(position) - 1].Value;
+                    leftNumber = data[(int)Math.Floor(position) - 1].Value;
                     rightNumber = data[(int)Math.Floor(position)].Value;
                 }
                 else
                 {
-                    leftNumber = (double)data[data.Count - 1].Value;
-                    rightNumber = (double)data[data.Count - 1].Value;
+                    leftNumber = data[data.Count - 1].Value;
+                    rightNumber = data[data.Count - 1].Value;
                 }
             }
 
