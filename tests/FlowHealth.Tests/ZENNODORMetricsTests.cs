@@ -41,6 +41,20 @@ namespace FlowHealth.Tests
                 Flows.UpperRange, Flows.LowerRange, Flows.PHFrange, Flows.PVLrange, Flows.FFIrange, Flows.FFIYrs, Flows.FFIZeroYrs);
         }
 
+        // the persistence scores (PHF, PLF) count the months that fall above or below the reference band
+        [Fact]
+        public void PercentileScoresPlaceEveryTestMonthInTheReferenceBand()
+        {
+            TimeSeries reference = Flows.Trim(Flows.Reference(), Flows.Reference(), out TimeSeries referenceAsTest, out _);
+            TimeSeries fiveFlows = new TimeSeries("five flows");
+            for (int i = 0; i < 5; i++) fiveFlows.Add(new DateTime(2000, i + 1, 1), 10 * (i + 1));
+            TimeSeries atLowerBound = new TimeSeries("at the 25th percentile");
+            atLowerBound.Add(new DateTime(2000, 1, 1), 20);
+
+            Assert.Equal(referenceAsTest.Keys, ZENNODORMetrics.PercentileScoreMonthbyMonth(reference, referenceAsTest, Flows.UpperRange, Flows.LowerRange).Keys);
+            Assert.Equal(new double?[] { 0 }, ZENNODORMetrics.PercentileScore(fiveFlows, atLowerBound, Flows.UpperRange, Flows.LowerRange).Values);
+        }
+
         // MainWindow.CalculateMinMonthlyFlow with the target scores at their default of 1
         [Fact]
         public void MinimumMonthlyFlowKeepsEveryScoreAtItsTarget()

@@ -854,7 +854,7 @@ namespace MelleTec.Classes
             }
             foreach (KeyValuePair<System.DateTime, double?> kvp in PercentileValue)
             {
-                if (lower < kvp.Value && kvp.Value < upper) Percentile_score.Add(kvp.Key, 0);
+                if (lower <= kvp.Value && kvp.Value < upper) Percentile_score.Add(kvp.Key, 0);
                 else if (kvp.Value < lower) Percentile_score.Add(kvp.Key, -1);
                 else Percentile_score.Add(kvp.Key, 1);
             }
@@ -882,7 +882,7 @@ namespace MelleTec.Classes
             int testKeyIndex = TestTS.GetKey(0).Month - 1;
             int yearsToSkip = 0;
 
-            for (int record = 0; record < TestTS.Count - 1; record++)
+            for (int record = 0; record < TestTS.Count; record++)
             {
                 if (yearsToSkip < test_monthlyLists[testKeyIndex].Count)
                 {
