@@ -83,6 +83,12 @@ namespace FlowHealth.Tests
                 if (week != 2) weekly.Add(new DateTime(1990, 1, 1).AddDays(7 * week), week);
             Assert.Equal(new double?[] { 0, 1, null, 3, 4, 5 }, weekly.MakeRegular().Values);
 
+            // two records a month apart are monthly; a month with no values has no percentile
+            TimeSeries twoMonths = reference.Extract(new DateTime(1991, 6, 1), new DateTime(1991, 7, 1));
+            Assert.Equal("Months", twoMonths.TimeStepAsString());
+            TimeSeries noAugust = Flows.Monthly("no August", (i, month) => month == 8 ? null : (double?)month);
+            Assert.Null(noAugust.PercentilesMonthly(25)[7]);
+
             TimeSeries waterYears = reference.Extract(new DateTime(1991, 6, 1), new DateTime(1993, 5, 1));
             Assert.Equal(24, waterYears.Count);
             Assert.Equal(new DateTime(1991, 6, 1), waterYears.Keys.First());

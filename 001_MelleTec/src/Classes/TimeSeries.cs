@@ -543,7 +543,7 @@ namespace MelleTec.Classes
             noNull.RemoveAll(item => !item.HasValue);
 
 
-            if (data.Count < 1) return null;      // sequence contains no elements
+            if (noNull.Count < 1) return null;      // sequence contains no elements
             noNull.Sort();
             if (p >= 100.0) return noNull[noNull.Count - 1];
             
@@ -1350,7 +1350,7 @@ namespace MelleTec.Classes
             double position = p / 100 * (data.Count + 1);
             double leftNumber = 0.0, rightNumber = 0.0;
 
-            if (data.Count > 1)
+            if (data.Count > 0)
             {
                 if (position == 1)
                 {
