@@ -30,6 +30,9 @@ namespace FlowHealth.Tests
 
             Assert.Single(series);
             Assert.Equal(new double?[] { 4, 5 }, series[0].Values);
+
+            // a row without a date holds no record
+            Assert.Equal(new double?[] { 4, 5 }, FileReader.ReadSeries("1990-01-01,4\n,7\n1990-02-01,5")[0].Values);
         }
 
         [Fact]

@@ -53,7 +53,7 @@ namespace MelleTec.Classes
             {
                 List<string> line = splitText[rowIndex];
                 DateTime outputDate;
-                DateTime.TryParse(line[0], out outputDate); //first column is date
+                if (!DateTime.TryParse(line[0], out outputDate)) continue; //first column is date: a row without one is not data
                 for (int columnIndex = 0; columnIndex < columnCount; columnIndex++)
                 {
                     TimeSeries series = values[columnIndex];
