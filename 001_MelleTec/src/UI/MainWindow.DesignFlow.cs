@@ -107,7 +107,7 @@ namespace MelleTec.UI
             double value = 0.0;
             
             try { value = Convert.ToDouble(tbx.Text); }
-            catch (Exception) { value = 0.0; }
+            catch (Exception) { return; } // leave the month as it is until the text is a number
 
             // update the min and max maintained by the Project
             if (value < Project.DesignMonthMin[monthIndex]) Project.DesignMonthMin[monthIndex] = value;
