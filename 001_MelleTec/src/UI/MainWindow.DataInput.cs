@@ -71,7 +71,7 @@ namespace MelleTec.UI
                 _list = FileReader.ReadSeries(RawFile);
 
                 FileInfo fi = new FileInfo(filedialog.FileName);
-                string seriesName = fi.Name.Replace(fi.Extension, "");
+                string seriesName = Path.GetFileNameWithoutExtension(fi.Name);
                 TimeSeries CandidateSeries = _list[0];
                 CandidateSeries.Name = seriesName;
 
