@@ -113,9 +113,10 @@ namespace MelleTec.UI
                 RunAnalysis( true );
                 UpdateChartTimeSeries();
             }
-            else //last time series removed from chart
+            else //last time series removed from chart: start again in a new window
             {
-                this.InitializeComponent();
+                new MainWindow().Show();
+                this.Close();
 
             }
         }
