@@ -157,7 +157,7 @@ namespace MelleTec.UI
 
         void worker_DoWork(object sender, DoWorkEventArgs e)
         {
-            if (_worker.CancellationPending)
+            if (((BackgroundWorker)sender).CancellationPending)
             {
                 e.Cancel = true;
                 return;
