@@ -133,11 +133,11 @@ namespace MelleTec.Classes
 
             if (dMax >= epsilon && dMax != 0)
             {
-                List<Point> recResults1 = DouglasPeuckerReduction(list.GetRange(0, index), epsilon);
+                List<Point> recResults1 = DouglasPeuckerReduction(list.GetRange(0, index + 1), epsilon);
                 List<Point> recResults2 = DouglasPeuckerReduction(list.GetRange(index, list.Count - index), epsilon);
 
                 List<Point> filteredList = new List<Point>();
-                filteredList.AddRange(recResults1);
+                filteredList.AddRange(recResults1.Take(recResults1.Count - 1)); //the farthest point starts recResults2
                 filteredList.AddRange(recResults2);
                 return filteredList;
             }
