@@ -630,9 +630,8 @@ namespace MelleTec.UI
                             JpegBitmapEncoder encoder = new JpegBitmapEncoder();
                             encoder.Frames.Add(BitmapFrame.Create(bmp));
                             //Save file to disk
-                            FileStream fS = new FileStream(saveDlg.FileName, FileMode.Create);
-                            encoder.Save(fS);
-                            fS.Close();
+                            using (FileStream fS = new FileStream(saveDlg.FileName, FileMode.Create))
+                                encoder.Save(fS);
                         }
                         catch
                         {
