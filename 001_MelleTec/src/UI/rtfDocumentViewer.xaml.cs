@@ -40,7 +40,8 @@ namespace MelleTec.UI
                 System.Windows.Resources.StreamResourceInfo info;
                 info = Application.GetResourceStream(RtfUri);
                 richTextBox1.SelectAll();
-                richTextBox1.Selection.Load(info.Stream, DataFormats.Rtf);
+                using (info.Stream)
+                    richTextBox1.Selection.Load(info.Stream, DataFormats.Rtf);
             }
 
 
