@@ -433,6 +433,7 @@ namespace Pelvira.Charting
             if (_zoomIn)
             {
                 Zoom(_marchingAnts.Start, _marchingAnts.End);
+                _zoomIn = false;
             }
 
             if (_marchingAnts != null)
