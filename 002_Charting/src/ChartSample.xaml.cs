@@ -63,7 +63,15 @@ namespace Pelvira.Charting
 		
 		private void buttonRandomSeries_Click(object sender, RoutedEventArgs e)
 		{
-			DisplayRandomSeries();
+			try
+			{
+				DisplayRandomSeries();
+			}
+			catch(Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentOutOfRangeException)
+			{
+				// a parameter is not a number, or the minimum is above the maximum
+				MessageBox.Show(ex.Message);
+			}
 		}
 		
 		private void buttonLoadFile_Click(object sender, RoutedEventArgs e)
